@@ -10,6 +10,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
@@ -62,45 +63,39 @@ public static class Host
     /// </summary>
     public static string Screen()
     {
-        var canvas = UnityEngine.Object.FindObjectOfType<Canvas>();
         var parts = new List<string>();
-        if (canvas != null)
-            foreach (UnityEngine.Transform widget in canvas.transform)
-            {
-                if (!widget.gameObject.activeInHierarchy) continue;
-                var input = widget.GetComponent<InputField>();
-                var button = widget.GetComponent<Button>();
-                var text = widget.GetComponent<Text>();
-                if (input != null) parts.Add("<" + ((Text)input.placeholder).text + ": " + input.text + ">");
-                else if (button != null) parts.Add("[" + button.GetComponentInChildren<Text>().text + "]");
-                else if (text != null) parts.Add(text.text.Replace("\n", " / "));
-            }
+        foreach (var widget in Widgets())
+        {
+            var input = widget.GetComponent<InputField>();
+            var button = widget.GetComponent<Button>();
+            var text = widget.GetComponent<Text>();
+            if (input != null) parts.Add("<" + ((Text)input.placeholder).text + ": " + input.text + ">");
+            else if (button != null) parts.Add("[" + button.GetComponentInChildren<Text>().text + "]");
+            else if (text != null) parts.Add(text.text.Replace("\n", " / "));
+        }
         return string.Join(" | ", parts);
     }
 
     public static bool Click(string label)
     {
-        var button = Find<Button>(b => b.GetComponentInChildren<Text>().text == label);
+        var button = Widgets().Select(w => w.GetComponent<Button>())
+            .FirstOrDefault(b => b != null && b.GetComponentInChildren<Text>().text == label);
         if (button != null) Player.Click(button.gameObject);
         return button != null;
     }
 
     public static bool Type(string text)
     {
-        var input = Find<InputField>(i => true);
+        var input = Widgets().Select(w => w.GetComponent<InputField>()).FirstOrDefault(i => i != null);
         if (input != null) input.text = text;
         return input != null;
     }
 
-    private static T Find<T>(Func<T, bool> match) where T : UnityEngine.Component
+    private static IEnumerable<UnityEngine.Transform> Widgets()
     {
         var canvas = UnityEngine.Object.FindObjectOfType<Canvas>();
-        if (canvas == null) return null;
+        if (canvas == null) yield break;
         foreach (UnityEngine.Transform widget in canvas.transform)
-        {
-            var found = widget.GetComponent<T>();
-            if (found != null && widget.gameObject.activeInHierarchy && match(found)) return found;
-        }
-        return null;
+            if (widget.gameObject.activeInHierarchy) yield return widget;
     }
 }
