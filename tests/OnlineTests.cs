@@ -30,6 +30,14 @@ public sealed class OnlineTests : IClassFixture<ServerFixture>
         return other;
     }
 
+    private static LudoApiClient.Room ReadRoom(LudoApiClient client, string code)
+    {
+        LudoApiClient.Room room = null;
+        client.StartCoroutine(client.GetRoom(code, (r, count) => room = r));
+        Game.Until(() => room != null);
+        return room;
+    }
+
     private static string RoomCode() { return Regex.Match(Game.Screen, "^ROOM (\\d{6}) ").Groups[1].Value; }
 
     [Fact]
@@ -74,9 +82,7 @@ public sealed class OnlineTests : IClassFixture<ServerFixture>
         Game.Click("START MATCH");
         Game.UntilShown("[DRAW CARD]");
 
-        LudoApiClient.Room room = null;
-        other.StartCoroutine(other.GetRoom(code, (r, count) => room = r));
-        Game.Until(() => room != null);
+        var room = ReadRoom(other, code);
         Assert.Equal("playing", room.status);
         Assert.Equal("NDL4|2|0|0|0|NORMAL||PLAYER 1~PLAYER 2~PLAYER 3~PLAYER 4|-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1", room.state);
     }
@@ -113,13 +119,7 @@ public sealed class OnlineTests : IClassFixture<ServerFixture>
         Game.UntilShown("PLAYER 1 DREW 4  •  PLAYER 2 TO DRAW");
 
         Game.Click("DRAW CARD");
-        Game.Until(() =>
-        {
-            LudoApiClient.Room room = null;
-            host.StartCoroutine(host.GetRoom(code, (r, count) => room = r));
-            Game.Until(() => room != null);
-            return room.state.StartsWith("NDL4|2|0|");
-        });
+        Game.Until(() => ReadRoom(host, code).state.StartsWith("NDL4|2|0|"));
         Assert.Matches("PLAYER 2 DREW [1-6]  •  PLAYER 1 TO DRAW", Game.Screen);
     }
 
