@@ -46,6 +46,7 @@ public sealed class MolookScreenFlow : MonoBehaviour
     private Text walletStatus;
     private Text roomStatusText;
     private int roomPlayers;
+    private int roomPolls;
     private bool launchOnlineGame;
 
     public void Initialize(MolookLudoBootstrap bootstrap)
@@ -452,14 +453,17 @@ public sealed class MolookScreenFlow : MonoBehaviour
 
     /// <summary>
     /// Polls the room every 1.2 s for as long as the room page is open and a code is set. Leaving
-    /// the page ends the loop at the next check.
+    /// the page, or opening it again, ends the loop at the next check.
     /// </summary>
     private IEnumerator PollRoom()
     {
         var api = GetComponent<LudoApiClient>();
+        // Only the newest loop runs on: an older one still waiting out its 1.2 s when the page is
+        // opened again would otherwise poll alongside it.
+        int poll = ++roomPolls;
         // The loop condition is checked only between requests, so a request already in flight
         // still finishes after the page changes.
-        while (current == Page.Room && api != null && !string.IsNullOrEmpty(roomCode))
+        while (poll == roomPolls && current == Page.Room && api != null && !string.IsNullOrEmpty(roomCode))
         {
             bool done = false;
             yield return api.GetRoom(roomCode, (room, count) =>
@@ -843,10 +847,12 @@ public sealed class MolookScreenFlow : MonoBehaviour
         for (int i = 0; i < 2; i++)
         {
             var blade = Cube("Sword Blade", new Vector3(0, .25f, 0), new Vector3(.14f, 1.8f, .12f), gold); blade.transform.SetParent(root.transform, false);
-            // The two blades tilt ±38° to cross. Each guard is a child of its blade, so it tilts
-            // with it.
+            // The two blades tilt ±38° to cross. Each guard turns with its blade about the blade's
+            // middle, but is a child of the root, not the blade, so it keeps its own scale.
             blade.transform.rotation = Quaternion.Euler(0, 0, i == 0 ? 38 : -38);
-            var guard = Cube("Sword Guard", new Vector3(0, -.55f, 0), new Vector3(.7f, .12f, .16f), marble); guard.transform.SetParent(blade.transform, false);
+            var guard = Cube("Sword Guard", new Vector3(0, -.55f, 0), new Vector3(.7f, .12f, .16f), marble); guard.transform.SetParent(root.transform, false);
+            var turn = blade.transform.localRotation; guard.transform.localRotation = turn;
+            guard.transform.localPosition = blade.transform.localPosition + turn * (guard.transform.localPosition - blade.transform.localPosition);
         }
         root.transform.localScale = Vector3.one * scale;
     }
