@@ -465,10 +465,8 @@ public sealed class MolookScreenFlow : MonoBehaviour
         // still finishes after the page changes.
         while (poll == roomPolls && current == Page.Room && api != null && !string.IsNullOrEmpty(roomCode))
         {
-            bool done = false;
             yield return api.GetRoom(roomCode, (room, count) =>
             {
-                done = true;
                 // The player count is floored at 1 because this client is always in the room. A
                 // reported 0 still shows as 0 in the label.
                 roomPlayers = Mathf.Max(1, count);
