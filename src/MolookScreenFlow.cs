@@ -873,7 +873,7 @@ public sealed class MolookScreenFlow : MonoBehaviour
         root.AddComponent<RoyalIdle3D>();
         var b = Cube("Chest", new Vector3(0, -.2f, 0), new Vector3(1.7f, .85f, 1.05f), marble); b.transform.SetParent(root.transform, false);
         var lid = Cube("Chest Lid", new Vector3(0, .45f, -.05f), new Vector3(1.72f, .55f, 1.08f), gold); lid.transform.SetParent(root.transform, false); lid.transform.rotation = Quaternion.Euler(-14, 0, 0);
-        var lock_ = Cube("Lock", new Vector3(0, .02f, -.58f), new Vector3(.35f, .46f, .16f), gold); lock_.transform.SetParent(root.transform, false);
+        var chestLock = Cube("Lock", new Vector3(0, .02f, -.58f), new Vector3(.35f, .46f, .16f), gold); chestLock.transform.SetParent(root.transform, false);
         for (int i = 0; i < 5; i++) { var coin = Cylinder("Coin", new Vector3(-.55f + i * .27f, .55f, -.12f), .15f, .06f, amber); coin.transform.SetParent(root.transform, false); }
         root.transform.localScale = Vector3.one * scale;
     }
